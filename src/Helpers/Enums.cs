@@ -1,0 +1,16 @@
+namespace SyviZo.Helpers
+{
+    public class Enums
+    {
+        /// <summary>
+        /// Nested inside Enums, so callers refer to it as Enums.DialogResult.
+        /// </summary>
+        public enum DialogResult
+        {
+            None,
+            Ok,
+            Cancel,
+            Error
+        }
+    }
+}

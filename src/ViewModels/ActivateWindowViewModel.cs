@@ -1,0 +1,25 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using SyviZo.Views;
+using TreeksLicensingLibrary2.License2;
+using TreeksLicensingLibrary2.Origami2;
+
+namespace SyviZo.ViewModels
+{
+    internal partial class ActivateWindowViewModel : ViewModelBase
+    {
+        /// <summary>
+        /// Shown above the serial entry; both fields start with fixed text and are only changed
+        /// through their generated properties.
+        /// </summary>
+        [ObservableProperty]
+        private string _actvationMessage = "Activate purchased license";
+
+        [ObservableProperty]
+        private string _serialNumber = "";
+
+        public ActivateWindowViewModel()
+        {
+
+        }
+    }
+}
