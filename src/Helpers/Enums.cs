@@ -13,4 +13,24 @@ namespace SyviZo.Helpers
             Error
         }
     }
+
+    public enum SplitOption
+    {
+        ByDate,
+        ByEmail,
+        ByFolder,
+        BySize
+    }
+
+    public enum ExportType
+    {
+        MSG,
+        EML
+    }
+
+    public enum ProgressBarStyle
+    {
+        Modern,
+        Classic
+    }
 }

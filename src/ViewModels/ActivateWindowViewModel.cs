@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using SyviZo.Views;
 using TreeksLicensingLibrary2.License2;
-using TreeksLicensingLibrary2.Origami2;
 
 namespace SyviZo.ViewModels
 {

@@ -8,7 +8,7 @@ using Avalonia.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using SyviZo.Helpers;
-using SyviZo.Helpers.Enums;
+using static SyviZo.Helpers.Enums;
 using SyviZo.Views;
 
 namespace SyviZo.ViewModels
@@ -93,12 +93,12 @@ namespace SyviZo.ViewModels
         [RelayCommand]
         private void ShowRegistrationForm()
         {
-            // Proceeds only when the main window is a MainWindow. The form is opened through the
-            // static MainWindow.tlli instance, and the main window is reactivated afterwards so it
-            // regains focus.
+            // Proceeds only when the main window is a MainWindow. The form is opened through that
+            // window's tlli instance, and the main window is reactivated afterwards so it regains
+            // focus.
             if (Application.Current?.ApplicationLifetime is not IClassicDesktopStyleApplicationLifetime { MainWindow: MainWindow window }) return;
 
-            MainWindow.tlli.GUI_OpenRegistrationForm(false);
+            window.tlli.GUI_OpenRegistrationForm(false);
             window.Activate();
         }
     }

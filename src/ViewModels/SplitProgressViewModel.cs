@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using SyviZo.Helpers;
 using SyviZo.Models;
 using System.Collections.ObjectModel;
-using System.Windows.Forms;
 
 namespace SyviZo.ViewModels
 {

@@ -3,7 +3,6 @@ using Aspose.Email;
 using SyviZo.Helpers;
 using SyviZo.ViewModels;
 using System;
-using System.ComponentModel;
 using System.Linq;
 
 namespace SyviZo.Views
@@ -38,7 +37,7 @@ namespace SyviZo.Views
         {
             if (tlli != null && tlli.MyLicense == null)
             {
-                var lic = new OnlineLicenseWindow(tlli);
+                var lic = new ActivateWindow(tlli);
                 await lic.ShowDialog(this);
                 if(lic.Result != Helpers.Enums.DialogResult.Ok)
                 {

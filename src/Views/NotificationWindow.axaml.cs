@@ -2,7 +2,7 @@ using System;
 using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
-using SyviZo.Helpers.Enums;
+using static SyviZo.Helpers.Enums;
 using TreeksLicensingLibrary2.EasyIntegration;
 
 namespace SyviZo.Views;

@@ -4,7 +4,7 @@ using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using SyviZo.Helpers;
-using SyviZo.Helpers.Enums;
+using static SyviZo.Helpers.Enums;
 using SyviZo.ViewModels;
 
 namespace SyviZo.Views

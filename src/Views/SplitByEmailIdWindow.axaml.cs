@@ -3,7 +3,7 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using SyviZo.Helpers;
-using SyviZo.Helpers.Enums;
+using static SyviZo.Helpers.Enums;
 using SyviZo.ViewModels;
 using System;
 using System.Linq;
@@ -34,13 +34,13 @@ public partial class SplitByEmailIdWindow : Window
             // case is checked first.
             if (viewModel.DataGridItems.Count == 0)
             {
-                await MessageBox.ShowAsync(this.VisualRoot as Window, "Please add email addresses to the list below.", "Message", okText: "OK");
+                await MessageBox.ShowAsync(this.VisualRoot as Window, "Please add email addresses to the list below.", "Message", okButtonText: "OK");
                 return;
             }
 
             if (!viewModel.DataGridItems.Any(item => item.IsChecked))
             {
-                await MessageBox.ShowAsync(this.VisualRoot as Window, "Please select at least one email address.", "Message", okText: "OK");
+                await MessageBox.ShowAsync(this.VisualRoot as Window, "Please select at least one email address.", "Message", okButtonText: "OK");
                 return;
             }
 
@@ -83,15 +83,15 @@ public partial class SplitByEmailIdWindow : Window
             // shows the window's Error text.
             if (splitProgressWindow.Result == DialogResult.Ok)
             {
-                await MessageBox.ShowAsync(this.VisualRoot as Window, "Your data has been exported successfully at the specified location inside the folder named 'NordeLix'.", "Success", okText: "OK");
+                await MessageBox.ShowAsync(this.VisualRoot as Window, "Your data has been exported successfully at the specified location inside the folder named 'NordeLix'.", "Success", okButtonText: "OK");
             }
             else if (splitProgressWindow.Result == DialogResult.Error)
             {
-                await MessageBox.ShowAsync(this.VisualRoot as Window, "Process cancelled by user.", "Message", okText: "OK");
+                await MessageBox.ShowAsync(this.VisualRoot as Window, "Process cancelled by user.", "Message", okButtonText: "OK");
             }
             else
             {
-                await MessageBox.ShowAsync(this.VisualRoot as Window, splitProgressWindow.Error, "Error", okText: "OK");
+                await MessageBox.ShowAsync(this.VisualRoot as Window, splitProgressWindow.Error, "Error", okButtonText: "OK");
             }
         }
     }
@@ -108,7 +108,7 @@ public partial class SplitByEmailIdWindow : Window
             // Null, empty or whitespace-only input is rejected before splitting.
             if (string.IsNullOrWhiteSpace(viewModel.SearchText))
             {
-                await MessageBox.ShowAsync(this.VisualRoot as Window, "Please enter at least one email address.", "Message", okText: "OK");
+                await MessageBox.ShowAsync(this.VisualRoot as Window, "Please enter at least one email address.", "Message", okButtonText: "OK");
                 return;
             }
 
@@ -120,13 +120,13 @@ public partial class SplitByEmailIdWindow : Window
             {
                 if (string.IsNullOrEmpty(email))
                 {
-                    await MessageBox.ShowAsync(this.VisualRoot as Window, "Please enter at least one email address.", "Message", okText: "OK");
+                    await MessageBox.ShowAsync(this.VisualRoot as Window, "Please enter at least one email address.", "Message", okButtonText: "OK");
                     return;
                 }
 
                 if (!IsValidEmail(email))
                 {
-                    await MessageBox.ShowAsync(this.VisualRoot as Window, "Invalid email address.", "Message", okText: "OK");
+                    await MessageBox.ShowAsync(this.VisualRoot as Window, "Invalid email address.", "Message", okButtonText: "OK");
                     return;
                 }
 

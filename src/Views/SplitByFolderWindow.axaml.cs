@@ -8,7 +8,7 @@ using Avalonia.Threading;
 using Aspose.Email.Storage.Pst;
 using Avalonia.Interactivity;
 using SyviZo.Helpers;
-using SyviZo.Helpers.Enums;
+using static SyviZo.Helpers.Enums;
 using SyviZo.ViewModels;
 using Aspose.Email;
 using System.Diagnostics;

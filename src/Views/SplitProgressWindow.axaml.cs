@@ -2,7 +2,7 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using SyviZo.Helpers;
-using SyviZo.Helpers.Enums;
+using static SyviZo.Helpers.Enums;
 using SyviZo.Models;
 using SyviZo.ViewModels;
 using Aspose.Email.Mapi;
