@@ -165,6 +165,7 @@ public partial class SplitByEmailIdWindow : Window
     /// <param name="e">The event data.</param>
     private void Border_PointerPressed(object sender, PointerPressedEventArgs e)
     {
+        BeginMoveDrag(e);
     }
 
     /// <summary>

@@ -138,5 +138,6 @@ public partial class SplitByFolderWindow : Window
 
     private void Border_PointerPressed(object sender, Avalonia.Input.PointerPressedEventArgs e)
     {
+        BeginMoveDrag(e);
     }
 }
