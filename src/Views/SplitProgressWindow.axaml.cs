@@ -352,12 +352,11 @@ namespace SyviZo.Views
 
 
                             var mailAddresssToSearch = item.EmailAddress;
-                            var name = item.Name;
                             var filePath = viewModel.PstFiles.FirstOrDefault(x => x.FileName == item.FileName)?.FilePath;
 
-                            // When the row has no name, the fallback text is used, and its leading
-                            // space becomes part of the file name.
-                            var filename = $"{name ?? " SplitByEmailId"}";
+                            // Each PST is named after its address, so every ticked address gets a
+                            // file of its own.
+                            var filename = mailAddresssToSearch;
 
                             var nordeLixFolder = Path.Combine(viewModel.DestinationPath, "NordeLix");
                             Directory.CreateDirectory(nordeLixFolder);
@@ -367,8 +366,7 @@ namespace SyviZo.Views
 
                             // ToPathSegment turns characters that are not valid in file names into
                             // '_', so a name such as "a/b" cannot point outside folderDestination.
-                            // Two rows with the same name for one file overwrite each other,
-                            // because of FileMode.Create.
+                            // FileMode.Create overwrites the file of an earlier run.
                             var newPstFilePath = Path.Combine(folderDestination, $"{Path.GetFileNameWithoutExtension(item.FileName)}_{ToPathSegment(filename)}.pst");
 
                             // A row whose file is not in PstFiles has a null path. That throws
@@ -412,8 +410,8 @@ namespace SyviZo.Views
 
         /// <summary>
         /// Recursive counterpart of AddFilteredMessagesFromFolder that filters on addresses instead
-        /// of dates. A match requires the whole DisplayTo string to equal one address, so a message
-        /// sent to several recipients matches only when DisplayTo is exactly that one address.
+        /// of dates. A message matches when its sender or one of the semicolon-separated DisplayTo
+        /// addresses equals an address.
         /// </summary>
         private async Task AddFilteredMessagesByEmailId(FolderInfo srcFolder, FolderInfo dstFolder, List<string> emailAddress, PersonalStorage srcPST, SplitProgressViewModel viewModel, CancellationToken token)
         {
@@ -454,7 +452,7 @@ namespace SyviZo.Views
                             Dispatcher.UIThread.InvokeAsync(() => viewModel.CurrentFolderName = $"{srcFolder.DisplayName}/{message.Subject}");
                             if (emailAddress.Any(email =>
                                 (message.SenderEmailAddress != null && message.SenderEmailAddress.Equals(email, StringComparison.OrdinalIgnoreCase)) ||
-                                (message.DisplayTo != null && message.DisplayTo.Equals(email, StringComparison.OrdinalIgnoreCase)))
+                                (message.DisplayTo != null && message.DisplayTo.Split(';').Any(to => to.Trim().Equals(email, StringComparison.OrdinalIgnoreCase))))
                                 )
                             {
                                 folderInfo.AddMessage(message);
