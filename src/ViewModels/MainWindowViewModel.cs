@@ -57,9 +57,9 @@ namespace SyviZo.ViewModels
             // Only the first dropped item is used; anything that is not an existing file,
             // including a folder, is ignored and leaves the selection unchanged.
             if (e.DataTransfer.TryGetFile() is not { } file) return;
-            if (!File.Exists(file.Path.AbsolutePath)) return;
+            if (!File.Exists(file.Path.LocalPath)) return;
 
-            SelectedFolder = file.Path.AbsolutePath;
+            SelectedFolder = file.Path.LocalPath;
         }
 
         [RelayCommand]
