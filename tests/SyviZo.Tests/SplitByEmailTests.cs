@@ -65,4 +65,32 @@ public class SplitByEmailTests
         Assert.Single(Directory.GetFiles(Path.Combine(dir, "NordeLix", "box(SplitByEmailId)")));
         UI.CloseAll(host);
     }
+
+    [AvaloniaFact]
+    public void TypedAddresses_AreChecked_ThenEachTickedOneGetsItsPst()
+    {
+        var (host, window, viewModel, dir) = Open();
+        UI.Click(window, "Split Pst");
+        Assert.Equal("Please add email addresses to the list below.", UI.Message(window));
+        UI.Click(window, "Add Email Address(s)");
+        Assert.Equal("Please enter at least one email address.", UI.Message(window));
+
+        viewModel.SearchText = "ann@example.com; not-an-address";
+        UI.Click(window, "Add Email Address(s)");
+        Assert.Equal("Invalid email address.", UI.Message(window));
+        var ann = viewModel.DataGridItems.Single();
+        UI.Find<DataGrid>(window).GetVisualDescendants().OfType<CheckBox>().First(c => c.DataContext == ann).IsChecked = false;
+        UI.Click(window, "Split Pst");
+        Assert.Equal("Please select at least one email address.", UI.Message(window));
+
+        UI.Find<DataGrid>(window).GetVisualDescendants().OfType<CheckBox>().First(c => c.DataContext == ann).IsChecked = true;
+        viewModel.SearchText = "CARL@example.com";
+        UI.Click(window, "Add Email Address(s)");
+        UI.Click(window, "Split Pst");
+
+        Assert.Equal("Your data has been exported successfully at the specified location inside the folder named 'NordeLix'.", UI.Message(window));
+        Assert.Equal(["Inbox: a", "Sent: c, d"], Subjects(dir, "ann@example.com"));
+        Assert.Equal(["Inbox: b", "Sent: d"], Subjects(dir, "CARL@example.com"));
+        UI.CloseAll(host);
+    }
 }

@@ -30,4 +30,25 @@ public class StartTests
         UI.Click(box, "OK");
         Assert.True(closed);
     }
+
+    [AvaloniaFact]
+    public void Close_AsksFirst_ThenEndsTheProgram()
+    {
+        var main = new MainWindow { DataContext = new MainViewModel() };
+        var closed = false;
+        main.Closed += (_, _) => closed = true;
+        main.Show();
+        UI.Pump();
+        UI.Click(main.OwnedWindows.Single(), "Cancel");
+
+        main.Close();
+        var box = main.OwnedWindows.OfType<MessageBox>().Last();
+        Assert.Contains("Are you sure you want to close this application?", UI.Texts(box));
+        UI.Click(box, "Cancel");
+        Assert.False(closed);
+
+        UI.Click(main, "Close");
+        UI.Click(main.OwnedWindows.OfType<MessageBox>().Last(), "Yes");
+        Assert.True(closed);
+    }
 }

@@ -52,8 +52,12 @@ public static class UI
     /// </summary>
     public static void Click(Visual root, string text)
     {
-        var button = root.GetVisualDescendants().OfType<Button>().First(b => b.IsEffectivelyVisible &&
-            (ToolTip.GetTip(b) as string == text || b.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == text)));
+        Click(root.GetVisualDescendants().OfType<Button>().First(b => b.IsEffectivelyVisible &&
+            (ToolTip.GetTip(b) as string == text || b.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == text))));
+    }
+
+    public static void Click(Button button)
+    {
         // The automation peer clicks as a person does: the Click handlers, then the Command.
         ((IInvokeProvider)ControlAutomationPeer.CreatePeerForElement(button)).Invoke();
         Pump();
@@ -90,7 +94,10 @@ public static class UI
         {
             viewModel.AddFileToDataGrid(file);
         }
-        viewModel.SelectAll = true;
+        foreach (var row in viewModel.PstFiles)
+        {
+            row.IsChecked = true;
+        }
         var host = new Window { Content = new MainView(), DataContext = viewModel, Width = 970, Height = 700 };
         host.Show();
         Pump();
