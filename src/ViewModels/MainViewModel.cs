@@ -178,9 +178,12 @@ namespace SyviZo.ViewModels
         [RelayCommand]
         public async void DestinationPathFolder()
         {
+            // The dialog is owned by the desktop main window, as the file pickers are; a window that
+            // was never shown cannot own it.
+            var window = (App.Current.ApplicationLifetime as Avalonia.Controls.ApplicationLifetimes.IClassicDesktopStyleApplicationLifetime)?.MainWindow;
+            if (window == null) return;
             var dialog = new OpenFolderDialog();
-            // The dialog gets a new, never-shown window as its owner instead of the main window.
-            var result = await dialog.ShowAsync(new Window());
+            var result = await dialog.ShowAsync(window);
             // A cancelled dialog returns null or empty, leaving the previous destination
             // unchanged.
             if (!string.IsNullOrEmpty(result))
