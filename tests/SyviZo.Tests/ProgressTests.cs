@@ -63,26 +63,38 @@ public class ProgressTests
     }
 
     [AvaloniaFact]
-    public void Abort_StopsTheRun_WithResultErrorAndALogLine()
+    public void AbortOrConfirmedClose_StopsTheRun_WithResultErrorAndALogLine()
     {
-        var dir = Dir();
-        var main = new MainViewModel();
-        main.AddFileToDataGrid(Box(dir));
-        var viewModel = new SplitProgressViewModel(main.PstFiles, dir, SplitOption.ByDate, false)
+        void Run(Action<SplitProgressWindow> stop)
         {
-            SplitByDateArgs = new SplitByDateArgs
+            var dir = Dir();
+            var main = new MainViewModel();
+            main.AddFileToDataGrid(Write(dir, "box.pst", root => root.Folder("Inbox", Enumerable.Range(1, 500).Select(i => Mail($"m{i}")).ToArray())));
+            var viewModel = new SplitProgressViewModel(main.PstFiles, dir, SplitOption.ByDate, false)
             {
-                DataGridFiles = new ObservableCollection<DateSplitFilter> { new() { FileName = "box.pst", StartDate = DateTime.MinValue, EndDate = DateTime.MaxValue } },
-                IsSeparateFile = true
-            }
-        };
-        var progress = new SplitProgressWindow { DataContext = viewModel };
-        progress.Show();
-        UI.Click(progress, "Abort");
-        UI.Until(() => !progress.IsVisible);
+                SplitByDateArgs = new SplitByDateArgs
+                {
+                    DataGridFiles = new ObservableCollection<DateSplitFilter> { new() { FileName = "box.pst", StartDate = DateTime.MinValue, EndDate = DateTime.MaxValue } },
+                    IsSeparateFile = true
+                }
+            };
+            var progress = new SplitProgressWindow { DataContext = viewModel };
+            progress.Show();
+            stop(progress);
+            UI.Until(() => !progress.IsVisible);
 
-        Assert.Equal(Enums.DialogResult.Error, progress.Result);
-        Assert.True(viewModel.IsCancelled);
-        Assert.Contains("[ Cancelled By User! ]", File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "NordeLix"), "*.log").Single()));
+            Assert.Equal(Enums.DialogResult.Error, progress.Result);
+            Assert.True(viewModel.IsCancelled);
+            Assert.Contains("[ Cancelled By User! ]", File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "NordeLix"), "*.log").Single()));
+        }
+
+        Run(progress => UI.Click(progress, "Abort"));
+        Run(progress =>
+        {
+            UI.Click(UI.Find<Button>(progress), pump: false);
+            var confirm = progress.OwnedWindows.OfType<MessageBox>().Single();
+            Assert.Contains("Are you sure you want to close the process?", UI.Texts(confirm));
+            UI.Click(confirm, "Yes");
+        });
     }
 }

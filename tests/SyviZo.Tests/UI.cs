@@ -56,11 +56,17 @@ public static class UI
             (ToolTip.GetTip(b) as string == text || b.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == text))));
     }
 
-    public static void Click(Button button)
+    /// <summary>
+    /// Clicks the button; with pump false, work the click queues waits until the next Pump.
+    /// </summary>
+    public static void Click(Button button, bool pump = true)
     {
         // The automation peer clicks as a person does: the Click handlers, then the Command.
         ((IInvokeProvider)ControlAutomationPeer.CreatePeerForElement(button)).Invoke();
-        Pump();
+        if (pump)
+        {
+            Pump();
+        }
     }
 
     /// <summary>
