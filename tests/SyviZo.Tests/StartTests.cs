@@ -9,14 +9,21 @@ namespace SyviZo.Tests;
 
 public class StartTests
 {
+    /// <summary>
+    /// The main window as the program's start opens it.
+    /// </summary>
+    private static MainWindow Start()
+    {
+        var main = new MainWindow { DataContext = new MainViewModel() };
+        main.Show();
+        UI.Pump();
+        return main;
+    }
+
     [AvaloniaFact]
     public void Start_ShowsActivation_RefusesSerial_AndEndsWithoutLicence()
     {
-        var main = new MainWindow { DataContext = new MainViewModel() };
-        var closed = false;
-        main.Closed += (_, _) => closed = true;
-        main.Show();
-        UI.Pump();
+        var main = Start();
 
         var activate = Assert.IsType<ActivateWindow>(main.OwnedWindows.Single());
         UI.Find<TextBox>(activate).Text = "1234-5678";
@@ -28,27 +35,23 @@ public class StartTests
         var box = Assert.IsType<MessageBox>(main.OwnedWindows.Single());
         Assert.Contains("This application can't run without valid license.", UI.Texts(box));
         UI.Click(box, "OK");
-        Assert.True(closed);
+        Assert.False(main.IsVisible);
     }
 
     [AvaloniaFact]
     public void Close_AsksFirst_ThenEndsTheProgram()
     {
-        var main = new MainWindow { DataContext = new MainViewModel() };
-        var closed = false;
-        main.Closed += (_, _) => closed = true;
-        main.Show();
-        UI.Pump();
+        var main = Start();
         UI.Click(main.OwnedWindows.Single(), "Cancel");
 
         main.Close();
         var box = main.OwnedWindows.OfType<MessageBox>().Last();
         Assert.Contains("Are you sure you want to close this application?", UI.Texts(box));
         UI.Click(box, "Cancel");
-        Assert.False(closed);
+        Assert.True(main.IsVisible);
 
         UI.Click(main, "Close");
         UI.Click(main.OwnedWindows.OfType<MessageBox>().Last(), "Yes");
-        Assert.True(closed);
+        Assert.False(main.IsVisible);
     }
 }
