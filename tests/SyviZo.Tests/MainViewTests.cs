@@ -12,8 +12,6 @@ namespace SyviZo.Tests;
 
 public class MainViewTests
 {
-    private const string Success = "Your data has been exported successfully at the specified location inside the folder named 'NordeLix'.";
-
     [AvaloniaFact]
     public void PstList_ListsEachPathOnce_HeaderTicksAll_RemovesTickedOrAll()
     {
@@ -94,7 +92,7 @@ public class MainViewTests
 
         viewModel.Demo = false;
         UI.Next(host, "rbtnSplitBySize");
-        Assert.Equal(Success, UI.Message(host));
+        Assert.Equal(UI.Success, UI.Message(host));
         var parts = Directory.GetFiles(Directory.GetDirectories(Path.Combine(dir, "NordeLix"), "big(SplitBySize)_*").Single());
         Assert.True(parts.Length > 1);
         Assert.All(parts, part => Assert.True(new FileInfo(part).Length <= 1024 * 1024));

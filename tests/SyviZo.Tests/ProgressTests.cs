@@ -29,7 +29,7 @@ public class ProgressTests
         UI.Click(window, "Split PST");
         UI.Click(UI.Dialog<NotificationWindow>(window), "Continue Demo");
 
-        Assert.Equal("Your data has been exported successfully at the specified location inside the folder named 'NordeLix'.", UI.Message(window));
+        Assert.Equal(UI.Success, UI.Message(window));
         var lines = Read(Path.Combine(dir, "NordeLix", "box_SplitByFolder", "box_splited_by_folder.pst"));
         Assert.Equal(20, lines[0].Split(", ").Length);
         Assert.Equal("Inbox/Work: w", lines[1]);

@@ -12,8 +12,6 @@ namespace SyviZo.Tests;
 
 public class SplitByDateTests
 {
-    private const string Success = "Your data has been exported successfully at the specified location inside the folder named 'NordeLix'.";
-
     private static (Window Host, SplitByDateWindow Window, SplitByDateViewModel ViewModel, string Dir) Open(bool demo = false)
     {
         var dir = Dir();
@@ -43,7 +41,7 @@ public class SplitByDateTests
         UI.Find<CheckBox>(window).IsChecked = true;
         UI.Click(window, "Split PST");
 
-        Assert.Equal(Success, UI.Message(window));
+        Assert.Equal(UI.Success, UI.Message(window));
         var output = Path.Combine(dir, "NordeLix", "box (Separate Files)", "box (01-Mar-2024 to 31-Mar-2024).pst");
         Assert.Equal(["Inbox: first day", "Inbox/Work: last day"], Read(output));
         Assert.Contains("[ Export Completed! ]", File.ReadAllText(Directory.GetFiles(Path.Combine(dir, "NordeLix"), "*.log").Single()));
@@ -66,7 +64,7 @@ public class SplitByDateTests
         Assert.Contains("01-Mar-2024", UI.Texts(window));
         UI.Click(window, "Split PST");
 
-        Assert.Equal(Success, UI.Message(window));
+        Assert.Equal(UI.Success, UI.Message(window));
         var output = Directory.GetFiles(Path.Combine(dir, "NordeLix", "box (Single File)")).Single();
         Assert.Equal("box (01-Mar-2024 to 31-Mar-2024).pst", Path.GetFileName(output));
         Assert.Equal(["Inbox: first day, may", "Inbox/Work: last day"], Read(output));

@@ -60,7 +60,7 @@ public class SplitByEmailTests
         grid.GetVisualDescendants().OfType<CheckBox>().First(c => c.DataContext == viewModel.DataGridItems[1]).IsChecked = true;
         UI.Click(window, "Split Pst");
 
-        Assert.Equal("Your data has been exported successfully at the specified location inside the folder named 'NordeLix'.", UI.Message(window));
+        Assert.Equal(UI.Success, UI.Message(window));
         Assert.Equal(["Inbox: a, b", "Sent: c"], Subjects(dir, "bob@example.com"));
         Assert.Single(Directory.GetFiles(Path.Combine(dir, "NordeLix", "box(SplitByEmailId)")));
         UI.CloseAll(host);
@@ -88,7 +88,7 @@ public class SplitByEmailTests
         UI.Click(window, "Add Email Address(s)");
         UI.Click(window, "Split Pst");
 
-        Assert.Equal("Your data has been exported successfully at the specified location inside the folder named 'NordeLix'.", UI.Message(window));
+        Assert.Equal(UI.Success, UI.Message(window));
         Assert.Equal(["Inbox: a", "Sent: c, d"], Subjects(dir, "ann@example.com"));
         Assert.Equal(["Inbox: b", "Sent: d"], Subjects(dir, "CARL@example.com"));
         UI.CloseAll(host);

@@ -54,7 +54,7 @@ public class SplitByFolderTests
         root.SubNodes[1].IsChecked = true;
         UI.Click(window, "Split PST");
 
-        Assert.Equal("Your data has been exported successfully at the specified location inside the folder named 'NordeLix'.", UI.Message(window));
+        Assert.Equal(UI.Success, UI.Message(window));
         Assert.Equal(["Inbox: ", "Inbox/Work: w", "Sent: s"], Read(Output(dir, "box_splited_by_folder.pst")));
         UI.CloseAll(host);
     }
@@ -67,7 +67,7 @@ public class SplitByFolderTests
         window.FindControl<RadioButton>("rbtnCreateSeparatePst")!.IsChecked = true;
         UI.Click(window, "Split PST");
 
-        Assert.Equal("Your data has been exported successfully at the specified location inside the folder named 'NordeLix'.", UI.Message(window));
+        Assert.Equal(UI.Success, UI.Message(window));
         Assert.Equal(["Inbox: i1, i2"], Read(Output(dir, "Inbox.pst")));
         Assert.Equal(["Work: w"], Read(Output(dir, Path.Combine("Inbox", "Work.pst"))));
         Assert.False(File.Exists(Output(dir, "Sent.pst")));

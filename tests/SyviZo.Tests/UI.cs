@@ -20,6 +20,8 @@ namespace SyviZo.Tests;
 /// </summary>
 public static class UI
 {
+    public const string Success = "Your data has been exported successfully at the specified location inside the folder named 'NordeLix'.";
+
     public static void Pump()
     {
         for (var i = 0; i < 5; i++)
