@@ -84,23 +84,24 @@ namespace Aspose.Email.Storage.Pst
         {
             var name = Path.GetFileNameWithoutExtension(path ?? (stream as FileStream)?.Name ?? "Storage");
             var number = 0;
-            var taken = new List<(FolderInfo Folder, MapiMessage Message)>();
             var part = new FolderInfo();
-            foreach (var item in Walk(RootFolder))
+            byte[] fitting = null;
+            foreach (var (folder, message) in Walk(RootFolder))
             {
-                taken.Add(item);
-                Place(part, item.Folder).Messages.Add(item.Message);
-                if (taken.Count > 1 && Serialize(part).Length > chunkSize)
+                Place(part, folder).Messages.Add(message);
+                var data = Serialize(part);
+                if (fitting != null && data.Length > chunkSize)
                 {
-                    taken.RemoveAt(taken.Count - 1);
-                    WritePart(Build(taken), Path.Combine(partFolder, $"{name}_{++number}.pst"));
-                    taken = [item];
-                    part = Build(taken);
+                    WritePart(fitting, Path.Combine(partFolder, $"{name}_{++number}.pst"));
+                    part = new FolderInfo();
+                    Place(part, folder).Messages.Add(message);
+                    data = Serialize(part);
                 }
+                fitting = data;
             }
-            if (taken.Count > 0)
+            if (fitting != null)
             {
-                WritePart(part, Path.Combine(partFolder, $"{name}_{++number}.pst"));
+                WritePart(fitting, Path.Combine(partFolder, $"{name}_{++number}.pst"));
             }
         }
 
@@ -123,24 +124,14 @@ namespace Aspose.Email.Storage.Pst
 
         private static byte[] Serialize(FolderInfo root) => JsonSerializer.SerializeToUtf8Bytes(root, Options);
 
-        private void WritePart(FolderInfo part, string fileName)
+        private void WritePart(byte[] data, string fileName)
         {
-            File.WriteAllBytes(fileName, Serialize(part));
+            File.WriteAllBytes(fileName, data);
             StorageProcessed?.Invoke(this, new StorageProcessedEventArgs(fileName));
         }
 
         private static IEnumerable<(FolderInfo Folder, MapiMessage Message)> Walk(FolderInfo folder) =>
             folder.Messages.Select(m => (folder, m)).Concat(folder.Folders.SelectMany(Walk));
-
-        private static FolderInfo Build(List<(FolderInfo Folder, MapiMessage Message)> items)
-        {
-            var root = new FolderInfo();
-            foreach (var item in items)
-            {
-                Place(root, item.Folder).Messages.Add(item.Message);
-            }
-            return root;
-        }
 
         /// <summary>
         /// The folder of the part tree that stands where source stands in this storage.
