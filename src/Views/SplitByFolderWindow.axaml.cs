@@ -64,9 +64,9 @@ public partial class SplitByFolderWindow : Window
     {
         if (this.DataContext is SplitByFolderViewModel viewModel)
         {
-            // Folders[0] is the single root node built on file selection; this throws if no file
-            // has been chosen yet, since the list is then empty.
-            if (!IsNodeChecked(viewModel.Folders[0]))
+            // Folders[0] is the single root node built on file selection; with no file chosen yet
+            // the list is empty and nothing can be ticked.
+            if (viewModel.Folders.Count == 0 || !IsNodeChecked(viewModel.Folders[0]))
             {
                 await MessageBox.ShowAsync(this.VisualRoot as Window, "Please select at least one folder to split.", "Message", false, "OK");
                 return;

@@ -47,8 +47,8 @@ namespace SyviZo.Views
         /// <summary>
         /// Runs one split for the option chosen in the view model and always closes the window
         /// afterwards. Result is Ok only when the split returns normally; a user abort sets
-        /// IsCancelled and Result to Error. Any exception other than OperationCanceledException
-        /// leaves this method, so the window is not closed and Result is not set.
+        /// IsCancelled and Result to Error. Any other exception leaves Result unset and its message
+        /// in Error, which the callers show; it is logged once the log file exists.
         /// </summary>
         public async Task StartSplit(SplitProgressViewModel viewModel)
         {
@@ -100,8 +100,19 @@ namespace SyviZo.Views
                 }
                 viewModel.IsCancelled = true; Result = DialogResult.Error;
             }
-            // Runs on both the normal and the cancelled path, so the window closes whether or not
-            // the split finished.
+            catch (Exception ex)
+            {
+                Error = ex.Message;
+                if (File.Exists(LogFilePath))
+                {
+                    using (var writer = new StreamWriter(LogFilePath, true))
+                    {
+                        writer.WriteLine($"{DateTime.Now.ToString()}::  Error : {ex.Message}");
+                    }
+                }
+            }
+            // Runs on the normal, the cancelled and the failed path, so the window closes whether
+            // or not the split finished.
             viewModel.IsRunning = false;
             this.Close();
         }
@@ -605,8 +616,8 @@ namespace SyviZo.Views
         {
             if (DataContext is SplitProgressViewModel viewModel)
             {
-                // The selected file may be null. Opening the stream below would then throw outside
-                // the try, so the error escapes this method rather than being logged.
+                // The selected file may be null or gone. Opening the stream below would then throw
+                // outside the try, so the error leaves this method and StartSplit reports it.
                 var pstFilePath = viewModel.SplitByFolderArgs.SelectedFileName?.FilePath;
 
                 var nordeLixFolder = Path.Combine(viewModel.DestinationPath, "NordeLix");
@@ -615,7 +626,7 @@ namespace SyviZo.Views
                 var splitFolderPath = Path.Combine(nordeLixFolder, $"{Path.GetFileNameWithoutExtension(pstFilePath)}_SplitByFolder");
                 Directory.CreateDirectory(splitFolderPath);
                 // The source is opened before the try block, so a failure to open it is not logged
-                // here.
+                // here but by StartSplit.
                 using var srcStream = new FileStream(pstFilePath, FileMode.Open, FileAccess.Read, FileShare.Read);
                 using var srcPST = PersonalStorage.FromStream(srcStream);
 

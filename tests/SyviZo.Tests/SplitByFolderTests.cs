@@ -28,9 +28,9 @@ public class SplitByFolderTests
     private static string Output(string dir, string name) => Path.Combine(dir, "NordeLix", "box_SplitByFolder", name);
 
     [AvaloniaFact]
-    public void TheFilesTree_ShowsCounts_TicksSubfolders_AndNothingTickedIsRefused()
+    public void TheFilesTree_ShowsCounts_TicksSubfolders_RefusesNothingTicked_ReportsAMissingSource()
     {
-        var (host, window, viewModel, _) = Open();
+        var (host, window, viewModel, dir) = Open();
         var root = viewModel.Folders.Single();
         Assert.Equal("box.pst", root.Name);
         Assert.Equal(["Inbox (2)", "Sent (1)"], root.SubNodes.Select(n => n.Text));
@@ -42,6 +42,10 @@ public class SplitByFolderTests
         root.SubNodes[0].IsChecked = true;
         Assert.True(root.SubNodes[0].SubNodes[0].IsChecked);
         Assert.False(root.SubNodes[1].IsChecked);
+
+        File.Delete(Path.Combine(dir, "box.pst"));
+        UI.Click(window, "Split PST");
+        Assert.Contains("box.pst", UI.Message(window));
         UI.CloseAll(host);
     }
 
