@@ -11,7 +11,7 @@ namespace SyviZo.ViewModels
         /// through their generated properties.
         /// </summary>
         [ObservableProperty]
-        private string _actvationMessage = "Activate purchased license";
+        private string _activationMessage = "Activate purchased license";
 
         [ObservableProperty]
         private string _serialNumber = "";

@@ -148,8 +148,8 @@ namespace SyviZo.ViewModels
         public string GetFileSize(string pstPath)
         {
             // Throws if the file is missing or unreadable; callers do not catch it.
-            var fileSize = new FileInfo(pstPath);
-            long fileLen = fileSize.Length;
+            var fileInfo = new FileInfo(pstPath);
+            long fileLen = fileInfo.Length;
 
             if (fileLen >= 1073741824)
             {
@@ -171,8 +171,8 @@ namespace SyviZo.ViewModels
 
         public DateTime GetLastModifiedDate(string path)
         {
-            var fileSize = new FileInfo(path);
-            return fileSize.LastWriteTime;
+            var fileInfo = new FileInfo(path);
+            return fileInfo.LastWriteTime;
         }
 
         [RelayCommand]

@@ -46,7 +46,7 @@ namespace SyviZo.ViewModels
         private ExportType _selectedExportType;
 
         [ObservableProperty]
-        private ProgressBarStyle _selectedcProgressBarStyle;
+        private ProgressBarStyle _selectedProgressBarStyle;
 
         public List<string> FileTypes { get; } = ["MSG", "EML"];
         public List<ProgressBarStyle> ProgressBarStyles { get; } = [ProgressBarStyle.Modern, ProgressBarStyle.Classic];

@@ -4,7 +4,7 @@ namespace SyviZo.ViewModels {
     internal partial class OnlineLicenseViewModel:ViewModelBase {
 
         [ObservableProperty]
-        private string _actvationMessage = "Activate purchased license";
+        private string _activationMessage = "Activate purchased license";
 
         /// <summary>
         /// Starts empty until the user enters the serial number for online activation.

@@ -22,13 +22,13 @@ namespace SyviZo.ViewModels
         public List<string> FileNames => Files.Select(f => Path.GetFileName(f.FileName)).ToList();
         public ObservableCollection<TreeNode> Folders { get; set; } = new ObservableCollection<TreeNode>();
         /// <summary>
-        /// Keeps the caller's collection itself rather than a copy, so changes to CheckedFiles show
+        /// Keeps the caller's collection itself rather than a copy, so changes to checkedFiles show
         /// up in Files.
         /// </summary>
-        public SplitByFolderViewModel(ObservableCollection<PstFile> CheckedFiles, string destinaionPath, bool demo)
+        public SplitByFolderViewModel(ObservableCollection<PstFile> checkedFiles, string destinationPath, bool demo)
         {
-            Files = CheckedFiles;
-            DestinationPath = destinaionPath;
+            Files = checkedFiles;
+            DestinationPath = destinationPath;
             demo = demo;
             // With no files, SelectedFileName stays null.
             if (Files.Count > 0)

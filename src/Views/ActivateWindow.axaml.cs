@@ -33,7 +33,7 @@ public partial class ActivateWindow : Window
         }
         else
         {
-            viewModel.ActvationMessage = "The serial number could not be activated.";
+            viewModel.ActivationMessage = "The serial number could not be activated.";
         }
     }
 

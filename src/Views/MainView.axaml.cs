@@ -35,10 +35,10 @@ public partial class MainView : UserControl
 
         // Selection is read from each PstFile's IsChecked flag, which the two-way cell binding and
         // CheckBox_Checked both keep in step with the grid.
-        var checkFiles = mainViewModel.PstFiles.Where(file => file.IsChecked).ToList();
+        var checkedFiles = mainViewModel.PstFiles.Where(file => file.IsChecked).ToList();
 
         // empty check
-        if (!checkFiles.Any())
+        if (!checkedFiles.Any())
         {
             await MessageBox.ShowAsync((Window)VisualRoot!, "Please select at least one PST file.", "Message",
                 false, "OK");
@@ -54,7 +54,7 @@ public partial class MainView : UserControl
             var destPath = mainViewModel.DestinationPath;
             var window = new SplitByDateWindow()
             {
-                DataContext = new SplitByDateViewModel(checkFiles, destPath!, mainViewModel.Demo)
+                DataContext = new SplitByDateViewModel(checkedFiles, destPath!, mainViewModel.Demo)
             };
 
             await window.ShowDialog((Window)VisualRoot!);
@@ -64,7 +64,7 @@ public partial class MainView : UserControl
             var destPath = mainViewModel.DestinationPath;
             // Each split window receives its own collection copy of the checked files, so later
             // edits to the main grid do not change the list being split.
-            var pstFiles = new ObservableCollection<PstFile>(checkFiles);
+            var pstFiles = new ObservableCollection<PstFile>(checkedFiles);
 
             var window = new SplitByEmailIdWindow()
             {
@@ -77,7 +77,7 @@ public partial class MainView : UserControl
         else if (rbtnSplitByFolder.IsChecked!.Value)
         {
             var destPath = mainViewModel.DestinationPath;
-            var pstFiles = new ObservableCollection<PstFile>(checkFiles);
+            var pstFiles = new ObservableCollection<PstFile>(checkedFiles);
 
             var window = new SplitByFolderWindow()
             {
@@ -96,7 +96,7 @@ public partial class MainView : UserControl
             // back to megabytes.
             var unit = mainViewModel.SelectedUnit ?? "MB";
 
-            var inputData = new SplitProgressViewModel(new ObservableCollection<PstFile>(checkFiles),
+            var inputData = new SplitProgressViewModel(new ObservableCollection<PstFile>(checkedFiles),
                 mainViewModel.DestinationPath, SplitOption.BySize, mainViewModel.Demo)
             {
                 SplitBySizeArgs = new SplitBySizeArgs() { SplitSize = size, SplitUnit = unit }
@@ -177,7 +177,7 @@ public partial class MainView : UserControl
         about.ShowDialog((Window)VisualRoot!);
     }
 
-    private async void OffilineActivationBtn_Click(object? sender, RoutedEventArgs e)
+    private async void OfflineActivationBtn_Click(object? sender, RoutedEventArgs e)
     {
         var parentWindow = (MainWindow)VisualRoot!;
         if (parentWindow != null)

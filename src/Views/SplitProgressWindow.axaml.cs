@@ -343,12 +343,12 @@ namespace SyviZo.Views
                 await Task.Run(async () =>
                 {
                     var selectedEmails = viewModel.SplitByEmailArgs.DataGridItems
-                        .Where(lp => lp.IsChecked)
-                        .Select(on => on.EmailAddress).ToList();
+                        .Where(row => row.IsChecked)
+                        .Select(row => row.EmailAddress).ToList();
 
                     if (!selectedEmails.Any()) { return; }
 
-                    foreach (var item in viewModel.SplitByEmailArgs.DataGridItems.Where(or => or.IsChecked))
+                    foreach (var item in viewModel.SplitByEmailArgs.DataGridItems.Where(row => row.IsChecked))
                     {
 
                         try
@@ -362,12 +362,12 @@ namespace SyviZo.Views
                             }
 
 
-                            var mailAddresssToSearch = item.EmailAddress;
+                            var mailAddressToSearch = item.EmailAddress;
                             var filePath = viewModel.PstFiles.FirstOrDefault(x => x.FileName == item.FileName)?.FilePath;
 
                             // Each PST is named after its address, so every ticked address gets a
                             // file of its own.
-                            var filename = mailAddresssToSearch;
+                            var filename = mailAddressToSearch;
 
                             var nordeLixFolder = Path.Combine(viewModel.DestinationPath, "NordeLix");
                             Directory.CreateDirectory(nordeLixFolder);
@@ -394,7 +394,7 @@ namespace SyviZo.Views
                             using var dstStream = new FileStream(newPstFilePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
                             using var dstPST = PersonalStorage.Create(dstStream, FileFormatVersion.Unicode);
 
-                            var emailsToSearch = new List<string> { mailAddresssToSearch };
+                            var emailsToSearch = new List<string> { mailAddressToSearch };
 
                             foreach (var child in srcPST.RootFolder.EnumerateFolders())
                             {
@@ -597,13 +597,13 @@ namespace SyviZo.Views
         /// Turns a size and unit into bytes using 1024 as the base. Any unit other than "mb" is
         /// treated as GB, e.g. 1.5 "mb" gives 1,572,864 bytes.
         /// </summary>
-        private long ConvertFileSizeToBytes(double SplitSize, string SplitUnit)
+        private long ConvertFileSizeToBytes(double splitSize, string splitUnit)
         {
-            return SplitUnit.ToLower() switch
+            return splitUnit.ToLower() switch
             {
-                "gb" => (long)(SplitSize * 1024 * 1024 * 1024),
-                "mb" => (long)(SplitSize * 1024 * 1024),
-                _ => (long)(SplitSize * 1024 * 1024 * 1024),
+                "gb" => (long)(splitSize * 1024 * 1024 * 1024),
+                "mb" => (long)(splitSize * 1024 * 1024),
+                _ => (long)(splitSize * 1024 * 1024 * 1024),
             };
         }
 
