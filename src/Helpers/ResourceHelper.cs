@@ -21,11 +21,7 @@ namespace SyviZo.Helpers
         }
         public static Stream GetAssetStream(string uri)
         {
-            Uri assetUri = new Uri(uri);
-
-            Stream stream = AssetLoader.Open(assetUri);
-
-            return stream;
+            return AssetLoader.Open(new Uri(uri));
         }
 
         /// <summary>

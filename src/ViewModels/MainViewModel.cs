@@ -72,7 +72,7 @@ namespace SyviZo.ViewModels
                 {
                     var path = file.Path;
                     // PstPath ends up holding the last picked file.
-                    PstPath = path.LocalPath.ToString();
+                    PstPath = path.LocalPath;
                     AddFileToDataGrid(PstPath);
                 }
             }

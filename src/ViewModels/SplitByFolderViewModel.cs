@@ -29,7 +29,6 @@ namespace SyviZo.ViewModels
         {
             Files = checkedFiles;
             DestinationPath = destinationPath;
-            demo = demo;
             // With no files, SelectedFileName stays null.
             if (Files.Count > 0)
             {
