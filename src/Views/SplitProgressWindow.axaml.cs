@@ -365,20 +365,18 @@ namespace SyviZo.Views
                             var mailAddressToSearch = item.EmailAddress;
                             var filePath = viewModel.PstFiles.FirstOrDefault(x => x.FileName == item.FileName)?.FilePath;
 
-                            // Each PST is named after its address, so every ticked address gets a
-                            // file of its own.
-                            var filename = mailAddressToSearch;
-
                             var nordeLixFolder = Path.Combine(viewModel.DestinationPath, "NordeLix");
                             Directory.CreateDirectory(nordeLixFolder);
 
                             var folderDestination = Path.Combine(nordeLixFolder, $"{Path.GetFileNameWithoutExtension(item.FileName)}(SplitByEmailId)");
                             Directory.CreateDirectory(folderDestination);
 
-                            // ToPathSegment turns characters that are not valid in file names into
-                            // '_', so a name such as "a/b" cannot point outside folderDestination.
-                            // FileMode.Create overwrites the file of an earlier run.
-                            var newPstFilePath = Path.Combine(folderDestination, $"{Path.GetFileNameWithoutExtension(item.FileName)}_{ToPathSegment(filename)}.pst");
+                            // Each PST is named after its address, so every ticked address gets a
+                            // file of its own. ToPathSegment turns characters that are not valid
+                            // in file names into '_', so a name such as "a/b" cannot point outside
+                            // folderDestination. FileMode.Create overwrites the file of an earlier
+                            // run.
+                            var newPstFilePath = Path.Combine(folderDestination, $"{Path.GetFileNameWithoutExtension(item.FileName)}_{ToPathSegment(mailAddressToSearch)}.pst");
 
                             // A row whose file is not in PstFiles has a null path. That throws
                             // here and is logged by the generic catch below, and the run moves on
